@@ -59,7 +59,7 @@ namespace Parking_UploadDataToYouCaiService
             byte[] JsonBytes = new byte[65536];
             ReturnQueryParkCharge ReturnParkCharge = new ReturnQueryParkCharge();
             //优财平台向停车场发送查询停放时长及应缴纳费用请求
-            ACS_Parking.Model.tc_usercrdtm_in Sub_userCarIn = new ACS_Parking.Model.tc_usercrdtm_in();
+            ACS_Parking.Model.tc_usercrdtm_in Sub_userCarIn = null;
             ACS_Parking.Model.tc_chargerecordinfo Sub_charge = new ACS_Parking.Model.tc_chargerecordinfo();
             try
             {
@@ -113,7 +113,7 @@ namespace Parking_UploadDataToYouCaiService
                     else
                         ReturnParkCharge.settType = "00";
                 }
-                else
+                else if (ReturnParkCharge.result != "01")
                 {
                     ReturnParkCharge.result = "02";
                 }

@@ -1,0 +1,9 @@
+namespace ACS_Parking.BLL
+{
+    /// <summary>
+    /// 数据字典
+    /// </summary>
+    public class pb_dictype
+    {
+    }
+}

@@ -1,0 +1,65 @@
+-- Tables of the parking database that this service reads and writes.
+CREATE TABLE IF NOT EXISTS tc_parkinglotinfo (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  ParentId VARCHAR(20) NOT NULL DEFAULT '0',
+  CountCw INT NOT NULL DEFAULT 0,
+  PrepCw INT NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- cars in the park
+CREATE TABLE IF NOT EXISTS tc_usercrdtm_in (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  CarCode VARCHAR(20) NOT NULL,
+  Crdtm DATETIME NOT NULL,
+  ChargeRuleID INT NOT NULL DEFAULT 0,
+  ChannelID INT NOT NULL DEFAULT 0,
+  ParkingLotID INT NOT NULL DEFAULT 0,
+  Serial VARCHAR(50)
+) DEFAULT CHARSET=utf8mb4;
+
+-- fee of a stay: free for FreeMinutes, else UnitMoney for each UnitMinutes begun
+CREATE TABLE IF NOT EXISTS tc_chargerule (
+  ID INT PRIMARY KEY,
+  FreeMinutes INT NOT NULL DEFAULT 0,
+  UnitMinutes INT NOT NULL DEFAULT 60,
+  UnitMoney DECIMAL(10,2) NOT NULL DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tc_chargerecordinfo (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  CarCode VARCHAR(20) NOT NULL,
+  BarCode VARCHAR(50),
+  ChannelID INT NOT NULL DEFAULT 0,
+  ParkingLotID INT NOT NULL DEFAULT 0,
+  Crdtm DATETIME NOT NULL,
+  ChargeTime DATETIME NOT NULL,
+  ChargeRuleID INT NOT NULL DEFAULT 0,
+  StopTime VARCHAR(50),
+  FactMoney DECIMAL(10,2) NOT NULL DEFAULT 0,
+  ChargeSource VARCHAR(20),
+  Serial VARCHAR(50)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tc_youcaichargeinfo (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  AcountNo VARCHAR(50) NOT NULL,
+  CarCode VARCHAR(20) NOT NULL,
+  DataSrc VARCHAR(100),
+  PayType VARCHAR(10),
+  ParkNo VARCHAR(20),
+  ParkCount INT NOT NULL DEFAULT 0,
+  Amount DECIMAL(10,2) NOT NULL DEFAULT 0,
+  InputTime DATETIME NOT NULL,
+  CurrentTime DATETIME NOT NULL,
+  PayTime DATETIME NOT NULL,
+  rsv1 VARCHAR(100)
+) DEFAULT CHARSET=utf8mb4;
+
+-- post-paid users as the platform names them at entry
+CREATE TABLE IF NOT EXISTS tc_youcaipayafter (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  CarCode VARCHAR(20) NOT NULL,
+  ImagePath VARCHAR(255),
+  Crdtm DATETIME NOT NULL,
+  remark VARCHAR(255)
+) DEFAULT CHARSET=utf8mb4;
