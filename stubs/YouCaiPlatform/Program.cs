@@ -4,6 +4,7 @@
 //   YouCaiPlatform.exe send '<json request>'         sends one request to the service and prints the answer
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -27,7 +28,7 @@ namespace YouCaiPlatform
                 Console.WriteLine(answer == "" ? "no answer" : answer);
             }
             else if (args.Length >= 1 && args[0] == "serve")
-                Serve(new HashSet<string>(args), null);
+                Serve(new HashSet<string>(args.Skip(1)), null);
             else
                 Console.WriteLine("usage: YouCaiPlatform.exe serve [post-paid plate ...] | send '<json request>'");
         }
