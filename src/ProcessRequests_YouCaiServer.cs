@@ -18,7 +18,7 @@ namespace Parking_UploadDataToYouCaiService
         /// </summary>
         public byte[] QueryParkInfo()
         {
-            byte[] JsonBytes = new byte[65536];
+            byte[] JsonBytes = null;
             ACS_Parking.Model.tc_parkinglotinfo model = new ACS_Parking.Model.tc_parkinglotinfo();
             try
             {
@@ -56,7 +56,7 @@ namespace Parking_UploadDataToYouCaiService
         /// </summary>
         public byte[] QueryParkCharge(string Json)
         {
-            byte[] JsonBytes = new byte[65536];
+            byte[] JsonBytes = null;
             ReturnQueryParkCharge ReturnParkCharge = new ReturnQueryParkCharge();
             //优财平台向停车场发送查询停放时长及应缴纳费用请求
             ACS_Parking.Model.tc_usercrdtm_in Sub_userCarIn = null;
@@ -134,7 +134,7 @@ namespace Parking_UploadDataToYouCaiService
         public byte[] ReceiveAdviceCharge(string json)
         {
             Boolean bResult = false;
-            byte[] JsonBytes = new byte[65536];
+            byte[] JsonBytes = null;
             bool isHaveChargeFlag = false;
             ACS_Parking.Model.tc_youcaichargeinfo model = new ACS_Parking.Model.tc_youcaichargeinfo();
             try
@@ -170,7 +170,7 @@ namespace Parking_UploadDataToYouCaiService
                         modelEx.ChargeSource = "101";
 
                         ACS_Parking.Model.tc_usercrdtm_in _userCarIn = bll_usercrdtmin.GetModelByCarCode(request.mediaNo);
-                        if (_userCarIn != null)
+                        if (_userCarIn != null && !isHaveChargeFlag)
                         {
                             //更新收费信息
                             bResult = chargeClass.Save_BusinessByCarCode(0,
@@ -182,12 +182,12 @@ namespace Parking_UploadDataToYouCaiService
                                     Get_StopTime(GeTTimeByString(request.currentTime), _userCarIn.Crdtm),
                                     request.acountNo, decimal.Parse(request.amount) / 100, new decimal(0), new decimal(0), modelEx, _userCarIn.Serial);
                         }
-                        else
+                        else if (_userCarIn == null)
                         {
                             LogFile.WriteLogMessage("优财平台返回数据没有查询到用户" + request.mediaNo + "的场内信息，");
                         }
-                        //有该收费记录或收费成功后
-                        if (bll_youcaicharge.Add(model))
+                        // Stores the notice unless one of this car and acountNo is stored already
+                        if (!isHaveChargeFlag && bll_youcaicharge.Add(model))
                         {
                             bResult = true;
                         }
@@ -231,7 +231,7 @@ namespace Parking_UploadDataToYouCaiService
         /// <returns></returns>
         public byte[] ReceiveQueryAdviceCharge(string Json)
         {
-            byte[] JsonBytes = new byte[65536];
+            byte[] JsonBytes = null;
             try
             {
                 string soapxml = Operat.Decrypt(Json);

@@ -85,9 +85,10 @@ namespace Parking_UploadDataToYouCaiService
                         }
                         recstr = Encoding.UTF8.GetString(_GetRecDatas.ToArray());
                         string newRecstr = Operat.Decrypt(recstr);
+                        if (newRecstr == "") continue;// not whole until it decrypts: read on
                         //用Jsonhelper 转换成Json对象 
                         JSONObject _Jsonreq = JSONConvert.DeserializeObject(newRecstr);
-                        LogFile.WriteLogMessage("接收到的优财传送数据类型为" + _Jsonreq["transCode"].ToString() + " 接收的json数据为：" + newRecstr);
+                        LogFile.WriteLogMessage("接收到的优财传送数据类型为" + _Jsonreq["transCode"] + " 接收的json数据为：" + newRecstr);
                         //获得消息请求来源IP
                         EndPoint _EndPoint = _Socket.RemoteEndPoint;
                         IPEndPoint _IPHost = (IPEndPoint)_EndPoint;
@@ -137,6 +138,10 @@ namespace Parking_UploadDataToYouCaiService
                 string str = "监听优财数据请求失败," + ex.ToString();
                 LogFile.WriteErrorLogMessage(str);
             }
+            finally
+            {
+                _Socket.Close();
+            }
         }
 
         /// <summary>
@@ -146,9 +151,8 @@ namespace Parking_UploadDataToYouCaiService
         /// <param name="sendbuffer"></param>
         private void Send_YouCaiResult(Socket soc, byte[] sendbuffer)
         {
-            IPHostEntry ipHost = Dns.GetHostEntry(Dns.GetHostName());
-            IPEndPoint _IP = new IPEndPoint(ipHost.AddressList[0], 10702);
-            soc.SendTo(sendbuffer, _IP);
+            EndPoint _IP = soc.RemoteEndPoint;
+            soc.Send(sendbuffer);
             LogFile.WriteLogMessage("返回优财平台的地址：" + _IP);
         }
     }

@@ -48,8 +48,7 @@ namespace Parking_UploadDataToYouCaiService
                     List<byte> listResult = new List<byte>();//用来数据返回结果集
                     string strReceive = string.Empty;//接收返回的数据
                     int length;//实际接收到的有效字节数
-                    // The loop always exits after at most one Receive, so a reply longer than one
-                    // TCP read (or longer than 64 KB) comes back cut short.
+                    // Reads until the reply decrypts, as it then is whole, or the server closes the connection.
                     while (true)
                     {
                         if (tcpSendClient == null)
@@ -67,8 +66,8 @@ namespace Parking_UploadDataToYouCaiService
                         for (int i = 0; i < length; i++)
                             listResult.Add(rev_buffer[i]);
                         //转化成字符串
-                        resultReceive += Encoding.Default.GetString(listResult.ToArray());
-                        break;
+                        resultReceive = Encoding.Default.GetString(listResult.ToArray());
+                        if (Operat.Decrypt(resultReceive) != "") break;
                     }
                     IsSuccess = true;
                     //获取服务器IP和端口地址
@@ -681,8 +680,10 @@ namespace Parking_UploadDataToYouCaiService
                     }
                     else
                         SumPaidMoney = ReceivableAmount;
+                    decimal paidAmount = 0;// the paid amount of the reply; 0 when it is empty or missing
+                    decimal.TryParse(reslutModel.paidAmount, out paidAmount);
                     //利用获取到的总费用和流水中的已付金额做比较，如果比paidAmount大，说明前面交了部分费用，后面未交费用
-                    if (SumPaidMoney <= decimal.Parse(reslutModel.paidAmount))
+                    if (SumPaidMoney <= paidAmount)
                     {
                         //流水已支付-可出场
                         IsPaySuccess = true;

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using ACS_Parking.Commons;
 using Xunit;
@@ -42,6 +43,12 @@ namespace Parking_UploadDataToYouCaiService.Tests
             Assert.False(lane.YouCaiQueryPay("AL0002", "L00002", inTime, 500, 1));
             lane.SendPaymentInfo("AL0002", "L00002", inTime, DateTime.Now, "01", 500, out isPaySuccess, out message);
             Assert.True(lane.YouCaiQueryPay("AL0002", "L00002", inTime, 500, 1));
+            QueryPaymentResult inTwoReads = null;
+            WithPlatformAnswer("{\"result\":\"00\",\"payType\":\"00\",\"paidAmount\":\"300\"}", () => inTwoReads = lane.SendQueryPay("AL0008", "L00008", inTime));
+            Assert.Equal("300", inTwoReads.paidAmount);
+            bool paid = true;
+            WithPlatformAnswer("{\"result\":\"00\",\"payType\":\"00\"}", () => paid = lane.YouCaiQueryPay("AL0008", "L00008", inTime, 500, 1));
+            Assert.False(paid);
         }
 
         [Fact]
@@ -70,24 +77,9 @@ namespace Parking_UploadDataToYouCaiService.Tests
         }
 
         [Fact]
-        public async Task Test_SendsItsSampleAndReadsTheAnswer()
+        public void Test_SendsItsSampleAndReadsTheAnswer()
         {
-            YouCaiOperation operat = new YouCaiOperation();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Task<string> received = Task.Run(() =>
-            {
-                using (Socket socket = listener.AcceptSocket())
-                {
-                    byte[] buffer = new byte[65536];
-                    string request = operat.Decrypt(Encoding.UTF8.GetString(buffer, 0, socket.Receive(buffer)));
-                    socket.Send(operat.GetJsonDataFormat("{\"result\":\"01\"}"));
-                    return request;
-                }
-            });
-            OnPlatformPort(((IPEndPoint)listener.LocalEndpoint).Port, () => lane.test());
-            listener.Stop();
-            Assert.Contains("\"transCode\":\"07100003\"", await received);
+            Assert.Contains("\"transCode\":\"07100003\"", WithPlatformAnswer("{\"result\":\"01\"}", () => lane.test()));
         }
 
         [Fact]
@@ -119,6 +111,32 @@ namespace Parking_UploadDataToYouCaiService.Tests
                 Assert.False(lane.DSendPayInfo("AL0007", "L00007", inTime, DateTime.Now, "01", 500, out message));
                 Assert.False(lane.SendCarOutInfo("L00007", inTime, DateTime.Now, out isPaySuccess));
             });
+        }
+
+        /// <summary>
+        /// Runs call against a platform that answers one request in two writes; returns the request.
+        /// </summary>
+        private static string WithPlatformAnswer(string answer, Action call)
+        {
+            YouCaiOperation operat = new YouCaiOperation();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task<string> received = Task.Run(() =>
+            {
+                using (Socket socket = listener.AcceptSocket())
+                {
+                    byte[] buffer = new byte[65536];
+                    string request = operat.Decrypt(Encoding.UTF8.GetString(buffer, 0, socket.Receive(buffer)));
+                    byte[] reply = operat.GetJsonDataFormat(answer);
+                    socket.Send(reply, 0, 5, SocketFlags.None);
+                    Thread.Sleep(300);
+                    socket.Send(reply, 5, reply.Length - 5, SocketFlags.None);
+                    return request;
+                }
+            });
+            OnPlatformPort(((IPEndPoint)listener.LocalEndpoint).Port, call);
+            listener.Stop();
+            return received.Result;
         }
 
         private static void OnPlatformPort(int port, Action action)

@@ -1,4 +1,9 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ACS_Parking.Commons;
 using Util;
 using Xunit;
 using YouCaiPlatform;
@@ -24,6 +29,7 @@ namespace Parking_UploadDataToYouCaiService.Tests
             ReturnParkInfo answer = JSONConvert.JsonDeserialize<ReturnParkInfo>(Platform.Request("{\"transCode\":\"07100001\"}"));
             Assert.Equal(new[] { "00", "Station Road Car Park", "1 Station Road", "120", "45" },
                 new[] { answer.result, answer.parkName, answer.addr, answer.totalSpace, answer.surplusSpace });
+            Assert.Equal("00", JSONConvert.JsonDeserialize<ReturnParkInfo>(RequestInTwoReads("{\"transCode\":\"07100001\"}")).result);
         }
 
         [Fact]
@@ -64,6 +70,8 @@ namespace Parking_UploadDataToYouCaiService.Tests
             ParkCar("沪T00005", 60, 1);
             Assert.Equal("00", Result(Notice("沪T00005", "AC0005", "500")));
             Assert.Equal("03", Result(Notice("沪T00005", "AC0005", "500")));
+            Assert.Equal(1, Parts.Rows("SELECT ID FROM tc_chargerecordinfo WHERE CarCode='沪T00005'").Rows.Count);
+            Assert.Equal(1, Parts.Rows("SELECT ID FROM tc_youcaichargeinfo WHERE CarCode='沪T00005'").Rows.Count);
             Assert.Equal("01", Result(Notice("沪T00005", "AC0006", "")));
             Assert.Equal("01", Result(Notice("", "AC0007", "500")));
         }
@@ -84,6 +92,7 @@ namespace Parking_UploadDataToYouCaiService.Tests
         public void RequestWithoutTransCode_GetsNoAnswer()
         {
             Assert.Equal("", Platform.Request("{\"mediaNo\":\"沪T00001\"}"));
+            Assert.Null(RequestInTwoReads("not json"));
         }
 
         [Fact]
@@ -121,6 +130,26 @@ namespace Parking_UploadDataToYouCaiService.Tests
             return "{\"transCode\":\"07100004\",\"acountNo\":\"" + acountNo + "\",\"mediaNo\":\"" + mediaNo + "\",\"amount\":\"" + amount
                 + "\",\"inputTime\":\"20261213080000\",\"currentTime\":\"20261213090000\",\"payTime\":\"20261213090000\",\"parkCount\":\"3600\""
                 + ",\"payType\":\"01\",\"payAcountNo\":\"WX1\",\"datasrc\":\"YouCai\",\"parkNo\":\"01\"}";
+        }
+
+        /// <summary>
+        /// Sends the request in two writes and returns the answer; null when the service closes the connection without one.
+        /// </summary>
+        private static string RequestInTwoReads(string json)
+        {
+            YouCaiOperation operat = new YouCaiOperation();
+            byte[] request = operat.GetJsonDataFormat(json);
+            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                socket.ReceiveTimeout = 3000;
+                socket.Connect(IPAddress.Loopback, ConfigInfo.RecquestServicePort);
+                socket.Send(request, 0, 5, SocketFlags.None);
+                Thread.Sleep(300);
+                socket.Send(request, 5, request.Length - 5, SocketFlags.None);
+                byte[] buffer = new byte[65536];
+                int length = socket.Receive(buffer);
+                return length == 0 ? null : operat.Decrypt(Encoding.UTF8.GetString(buffer, 0, length));
+            }
         }
 
         private static string Result(string request)
