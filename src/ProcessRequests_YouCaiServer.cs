@@ -63,8 +63,8 @@ namespace Parking_UploadDataToYouCaiService
             ACS_Parking.Model.tc_chargerecordinfo Sub_charge = new ACS_Parking.Model.tc_chargerecordinfo();
             try
             {
-                string soapxml = Operat.Decrypt(Json);
-                RequestQueryParkCharge RequestCharge = JSONConvert.JsonDeserialize<RequestQueryParkCharge>(soapxml);
+                string requestJson = Operat.Decrypt(Json);
+                RequestQueryParkCharge RequestCharge = JSONConvert.JsonDeserialize<RequestQueryParkCharge>(requestJson);
                 if (RequestCharge!=null&&(RequestCharge.mediaNo != null))//接收查询费用请求
                 {
                     Sub_charge = bll_charge.GetModelByCarCode(RequestCharge.mediaNo);//通过车辆的车牌号，查询收费表中相关信息
@@ -118,9 +118,9 @@ namespace Parking_UploadDataToYouCaiService
                     ReturnParkCharge.result = "02";
                 }
 
-                string jsonbak1 = JSONConvert.GetJson(ReturnParkCharge);
-                LogFile.WriteLogMessage("优财查询收费信息返回结果:" + jsonbak1);
-                JsonBytes = Operat.GetJsonDataFormat(jsonbak1);
+                string jsonReturn = JSONConvert.GetJson(ReturnParkCharge);
+                LogFile.WriteLogMessage("优财查询收费信息返回结果:" + jsonReturn);
+                JsonBytes = Operat.GetJsonDataFormat(jsonReturn);
             }
             catch (Exception ex)
             {
@@ -139,9 +139,9 @@ namespace Parking_UploadDataToYouCaiService
             ACS_Parking.Model.tc_youcaichargeinfo model = new ACS_Parking.Model.tc_youcaichargeinfo();
             try
             {
-                string soapxml = Operat.Decrypt(json);
+                string requestJson = Operat.Decrypt(json);
 
-                RequestAdviceCharge request = JSONConvert.JsonDeserialize<RequestAdviceCharge>(soapxml);
+                RequestAdviceCharge request = JSONConvert.JsonDeserialize<RequestAdviceCharge>(requestJson);
                 ReturnAdviceCharge returnCharge = new ReturnAdviceCharge();
                 if (request != null && bll_youcaicharge.IsExistByCarCode(request.mediaNo, request.acountNo))//判断记录是否存在
                 {
@@ -160,9 +160,9 @@ namespace Parking_UploadDataToYouCaiService
                         model.ParkNo = request.parkNo;
                         model.ParkCount = Int32.Parse(request.parkCount);//停车场泊位数
                         model.Amount = decimal.Parse(request.amount) / 100;//停车金额
-                        model.InputTime = GeTTimeByString(request.inputTime);//入库时间
-                        model.CurrentTime = GeTTimeByString(request.currentTime);//缴费时间
-                        model.PayTime = GeTTimeByString(request.payTime);//支付时间
+                        model.InputTime = GetTimeByString(request.inputTime);//入库时间
+                        model.CurrentTime = GetTimeByString(request.currentTime);//缴费时间
+                        model.PayTime = GetTimeByString(request.payTime);//支付时间
                         model.rsv1 = request.payAcountNo;//第三方支付流水号
 
                         //更新收费记录
@@ -175,11 +175,11 @@ namespace Parking_UploadDataToYouCaiService
                             //更新收费信息
                             bResult = chargeClass.Save_BusinessByCarCode(0,
                                     decimal.Parse(request.amount) / 100, new decimal(0), "",
-                                    GeTTimeByString(request.currentTime),
+                                    GetTimeByString(request.currentTime),
                                     request.mediaNo, 0, 101, _userCarIn.ChannelID, _userCarIn.ParkingLotID,
                                     _userCarIn.Crdtm,
                                     _userCarIn.ChargeRuleID,
-                                    Get_StopTime(GeTTimeByString(request.currentTime), _userCarIn.Crdtm),
+                                    Get_StopTime(GetTimeByString(request.currentTime), _userCarIn.Crdtm),
                                     request.acountNo, decimal.Parse(request.amount) / 100, new decimal(0), new decimal(0), modelEx, _userCarIn.Serial);
                         }
                         else if (_userCarIn == null)
@@ -214,9 +214,9 @@ namespace Parking_UploadDataToYouCaiService
                 }
                 else
                     returnCharge.result = "01";
-                string jsonbak1 = JSONConvert.GetJson(returnCharge);
-                LogFile.WriteLogMessage("优财缴费通知返回结果:" + jsonbak1);
-                JsonBytes = Operat.GetJsonDataFormat(jsonbak1);
+                string jsonReturn = JSONConvert.GetJson(returnCharge);
+                LogFile.WriteLogMessage("优财缴费通知返回结果:" + jsonReturn);
+                JsonBytes = Operat.GetJsonDataFormat(jsonReturn);
             }
             catch (Exception ex)
             {
@@ -234,9 +234,9 @@ namespace Parking_UploadDataToYouCaiService
             byte[] JsonBytes = null;
             try
             {
-                string soapxml = Operat.Decrypt(Json);
+                string requestJson = Operat.Decrypt(Json);
                 ReturnQueryAdviceCharge returnCharge = new ReturnQueryAdviceCharge();
-                RequestQueryAdviceCharge request = JSONConvert.JsonDeserialize<RequestQueryAdviceCharge>(soapxml);
+                RequestQueryAdviceCharge request = JSONConvert.JsonDeserialize<RequestQueryAdviceCharge>(requestJson);
                 if (request != null && request.acountNo != null && request.mediaNo != null && request.mediaNo != "")
                 {
                     if (bll_charge.IsExistByCarCodeAndBarCode(request.mediaNo, request.acountNo))
@@ -257,9 +257,9 @@ namespace Parking_UploadDataToYouCaiService
                     returnCharge.result = "01";
                     LogFile.WriteLogMessage("接收优财数据异常");
                 }
-                string jsonbak1 = JSONConvert.GetJson(returnCharge);
-                LogFile.WriteLogMessage("优财查询缴费通知返回结果:" + jsonbak1);
-                JsonBytes = Operat.GetJsonDataFormat(jsonbak1);
+                string jsonReturn = JSONConvert.GetJson(returnCharge);
+                LogFile.WriteLogMessage("优财查询缴费通知返回结果:" + jsonReturn);
+                JsonBytes = Operat.GetJsonDataFormat(jsonReturn);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace Parking_UploadDataToYouCaiService
         /// </summary>
         /// <param name="str">yyyyMMddHHmmss</param>
         /// <returns></returns>
-        public DateTime GeTTimeByString(string str)
+        public DateTime GetTimeByString(string str)
         {
             try
             {

@@ -173,7 +173,7 @@ namespace Parking_UploadDataToYouCaiService
         public bool SendInParkingMessage(string CarCode,DateTime InTime,string ImagePath,bool IsLongUser)
         {            
             string resultReceive = "";
-            bool IsSucecss = false;
+            bool IsSendSuccess = false;
             try
             {
                 InParkingData InModel = new InParkingData();
@@ -204,7 +204,7 @@ namespace Parking_UploadDataToYouCaiService
                 byte[] sendbuffer = Operat.GetJsonDataFormat(jsonIn);
                 LogFile.WriteLogMessage("【优财】发送优财进场信息数据：" + jsonIn);
                 //发送Socket数据
-                IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                 //此处需要截取返回结果，把\n去掉
                 if (resultReceive.Contains("\n"))
                 {
@@ -213,9 +213,9 @@ namespace Parking_UploadDataToYouCaiService
                 //返回结果后获取上传结果
                 if (resultReceive != null && resultReceive != "")
                 {
-                    string resultReceivce = Operat.Decrypt(resultReceive);
-                    LogFile.WriteLogMessage("【优财】接收优财进场信息数据：" + resultReceivce + "Socket发送是否成功：" + IsSucecss);
-                    InparkResult result = JSONConvert.JsonDeserialize<InparkResult>(resultReceivce);
+                    string resultJson = Operat.Decrypt(resultReceive);
+                    LogFile.WriteLogMessage("【优财】接收优财进场信息数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
+                    InparkResult result = JSONConvert.JsonDeserialize<InparkResult>(resultJson);
                     if (result != null)
                     {
                         // payType "01" in the entry reply marks a post-paid user. The shared
@@ -248,7 +248,7 @@ namespace Parking_UploadDataToYouCaiService
             }
             // Reports only whether the transport worked. A failed insert of a post-paid user is
             // logged but does not change this result.
-            return IsSucecss;
+            return IsSendSuccess;
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace Parking_UploadDataToYouCaiService
             // treat null as "not paid".
             QueryPaymentResult reslutModel = null;
             string resultReceive = "";
-            bool IsSucecss = false;
+            bool IsSendSuccess = false;
             try
             {
                 QueryPayment QPModel = new QueryPayment();
@@ -281,7 +281,7 @@ namespace Parking_UploadDataToYouCaiService
                 byte[] sendbuffer = Operat.GetJsonDataFormat(jsonQP);
                 LogFile.WriteLogMessage("【优财】查询支付状态发送数据：" + jsonQP);
                 //发送Socket数据
-                IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                 //此处需要截取返回结果，把\n去掉
                 if (resultReceive.Contains("\n"))
                 {
@@ -290,9 +290,9 @@ namespace Parking_UploadDataToYouCaiService
                 //返回结果后获取上传结果
                 if (resultReceive != null && resultReceive != "")
                 {
-                    string resultReceivce = Operat.Decrypt(resultReceive);
-                    LogFile.WriteLogMessage("【优财】查询支付状态接收数据：" + resultReceivce + "Socket发送是否成功：" + IsSucecss);
-                    reslutModel = JSONConvert.JsonDeserialize<QueryPaymentResult>(resultReceivce);
+                    string resultJson = Operat.Decrypt(resultReceive);
+                    LogFile.WriteLogMessage("【优财】查询支付状态接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
+                    reslutModel = JSONConvert.JsonDeserialize<QueryPaymentResult>(resultJson);
                 }
                 else
                 {
@@ -319,7 +319,7 @@ namespace Parking_UploadDataToYouCaiService
         {
             isPaySuccess = false;//支付状态
             string resultReceive = "";
-            bool IsSucecss = false;
+            bool IsSendSuccess = false;
             resMessage = "";
             try
             {
@@ -333,32 +333,32 @@ namespace Parking_UploadDataToYouCaiService
                 if (time.Minutes > 0) parkCount += time.Minutes * 60;
                 if (time.Seconds > 0) parkCount += time.Seconds;
                 //创建实体
-                PaymentInfo PriMItem = new PaymentInfo();
-                PriMItem.transCode = "07110003";
-                PriMItem.parkNo = ConfigInfo.YouCaiParkID;
-                PriMItem.acountNo = aountNo;
-                PriMItem.datasrc = ConfigInfo.ParkingAddress;
-                PriMItem.inputType = "00";
-                PriMItem.mediaNo = CarCode;
-                PriMItem.payType = PayType;
-                PriMItem.amount = amount;
-                PriMItem.outputTime = OutTime.ToString("yyyyMMddHHmmss");
-                PriMItem.inputTime = InTime.ToString("yyyyMMddHHmmss");
-                PriMItem.parkCount = parkCount;
-                PriMItem.rsv1 = "";
-                PriMItem.rsv2 = "";
-                string jsonPay = JSONConvert.GetJson(PriMItem);
+                PaymentInfo PayModel = new PaymentInfo();
+                PayModel.transCode = "07110003";
+                PayModel.parkNo = ConfigInfo.YouCaiParkID;
+                PayModel.acountNo = aountNo;
+                PayModel.datasrc = ConfigInfo.ParkingAddress;
+                PayModel.inputType = "00";
+                PayModel.mediaNo = CarCode;
+                PayModel.payType = PayType;
+                PayModel.amount = amount;
+                PayModel.outputTime = OutTime.ToString("yyyyMMddHHmmss");
+                PayModel.inputTime = InTime.ToString("yyyyMMddHHmmss");
+                PayModel.parkCount = parkCount;
+                PayModel.rsv1 = "";
+                PayModel.rsv2 = "";
+                string jsonPay = JSONConvert.GetJson(PayModel);
                 byte[] sendbuffer = Operat.GetJsonDataFormat(jsonPay);
                 LogFile.WriteLogMessage("【优财】非终端缴费信息发送数据：" + jsonPay);
                 //发送Socket数据
-                IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                 //【7月11号修改】增加发送3次,每次间隔1s
                 for (int i = 0; i <= 3; i++)
                 {
-                    if (!IsSucecss)
+                    if (!IsSendSuccess)
                     {
                         LogFile.WriteLogMessage("【优财】非终端缴费信息发送数据：" + i + "次" + jsonPay);
-                        IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                        IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                     }
                     else
                     {
@@ -375,10 +375,10 @@ namespace Parking_UploadDataToYouCaiService
                 //返回结果后获取上传结果
                 if (resultReceive != null && resultReceive != "")
                 {
-                    string resultReceivce = Operat.Decrypt(resultReceive);
-                    LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultReceivce + "Socket发送是否成功：" + IsSucecss);
+                    string resultJson = Operat.Decrypt(resultReceive);
+                    LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
                     PaymentInfoResult result = new PaymentInfoResult();
-                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultReceivce);
+                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
                     if (result != null)
                     {
                         // "00" means the platform accepts the payment and the car may leave. Any
@@ -406,7 +406,7 @@ namespace Parking_UploadDataToYouCaiService
                 LogFile.WriteLogMessage("非终端缴费信息失败" + ex);
             }
             // Transport result only; whether the payment went through is reported in isPaySuccess.
-            return IsSucecss;
+            return IsSendSuccess;
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace Parking_UploadDataToYouCaiService
         {
             bool IsSuccess = false;//支付状态
             string resultReceive = "";
-            bool IsSucecss = false;
+            bool IsSendSuccess = false;
             resMessage = "";
             try
             {
@@ -470,33 +470,33 @@ namespace Parking_UploadDataToYouCaiService
                 if (time.Minutes > 0) parkCount += time.Minutes * 60;
                 if (time.Seconds > 0) parkCount += time.Seconds;
                 //创建实体
-                PaymentInfo PriMItem = new PaymentInfo();
-                PriMItem.transCode = "07110003";
-                PriMItem.parkNo = ConfigInfo.YouCaiParkID;
-                PriMItem.acountNo = aountNo;
-                PriMItem.datasrc = ConfigInfo.ParkingAddress;
-                PriMItem.inputType = "00";
-                PriMItem.mediaNo = CarCode;
-                PriMItem.payType = PayType;
-                PriMItem.amount = amount;
-                PriMItem.outputTime = OutTime.ToString("yyyyMMddHHmmss");
-                PriMItem.inputTime = InTime.ToString("yyyyMMddHHmmss");
-                PriMItem.parkCount = parkCount;
-                PriMItem.rsv1 = "";
-                PriMItem.rsv2 = "";
+                PaymentInfo PayModel = new PaymentInfo();
+                PayModel.transCode = "07110003";
+                PayModel.parkNo = ConfigInfo.YouCaiParkID;
+                PayModel.acountNo = aountNo;
+                PayModel.datasrc = ConfigInfo.ParkingAddress;
+                PayModel.inputType = "00";
+                PayModel.mediaNo = CarCode;
+                PayModel.payType = PayType;
+                PayModel.amount = amount;
+                PayModel.outputTime = OutTime.ToString("yyyyMMddHHmmss");
+                PayModel.inputTime = InTime.ToString("yyyyMMddHHmmss");
+                PayModel.parkCount = parkCount;
+                PayModel.rsv1 = "";
+                PayModel.rsv2 = "";
 
-                string jsonPay = JSONConvert.GetJson(PriMItem);
+                string jsonPay = JSONConvert.GetJson(PayModel);
                 byte[] sendbuffer = Operat.GetJsonDataFormat(jsonPay);
                 LogFile.WriteLogMessage("【优财】非终端缴费信息发送数据：" + jsonPay);
                 //发送Socket数据
-                IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                 //【7月11号修改】增加发送3次,每次间隔1s
                 for (int i = 0; i <= 3; i++)
                 {
-                    if (!IsSucecss)
+                    if (!IsSendSuccess)
                     {
                         LogFile.WriteLogMessage("【优财】非终端缴费信息发送数据：" + i + "次" + jsonPay);
-                        IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                        IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                     }
                     else
                     {
@@ -513,10 +513,10 @@ namespace Parking_UploadDataToYouCaiService
                 //返回结果后获取上传结果
                 if (resultReceive != null && resultReceive != "")
                 {
-                    string resultReceivce = Operat.Decrypt(resultReceive);
-                    LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultReceivce + "Socket发送是否成功：" + IsSucecss);
+                    string resultJson = Operat.Decrypt(resultReceive);
+                    LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
                     PaymentInfoResult result = new PaymentInfoResult();
-                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultReceivce);
+                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
                     if (result != null)
                     {
                         if (result.result == "00")
@@ -554,7 +554,7 @@ namespace Parking_UploadDataToYouCaiService
         {
             isPaySuccess = false;//返回结果
             string resultReceive = "";
-            bool IsSucecss = false;
+            bool IsSendSuccess = false;
             try
             {
                 int parkCount = 0;
@@ -565,19 +565,19 @@ namespace Parking_UploadDataToYouCaiService
                 if (time.Hours > 0) parkCount += time.Hours * 3600;
                 if (time.Minutes > 0) parkCount += time.Minutes * 60;
                 if (time.Seconds > 0) parkCount += time.Seconds;
-                SendCarOutInfo PriMItem = new SendCarOutInfo();
-                PriMItem.transCode = "07110004";//固定信息
-                PriMItem.datasrc = ConfigInfo.ParkingAddress;//固定信息
-                PriMItem.parkNo = ConfigInfo.YouCaiParkID;//固定信息
-                PriMItem.mediaNo = CarCode;
-                PriMItem.inputTime = InTime.ToString("yyyyMMddHHmmss");
-                PriMItem.outputTime = OutTime.ToString("yyyyMMddHHmmss");
-                PriMItem.parkCount = parkCount;
-                string jsonPay = JSONConvert.GetJson(PriMItem);
-                byte[] sendbuffer = Operat.GetJsonDataFormat(jsonPay);
-                LogFile.WriteLogMessage("【优财】车辆出场发送数据：" + jsonPay);
+                SendCarOutInfo OutModel = new SendCarOutInfo();
+                OutModel.transCode = "07110004";//固定信息
+                OutModel.datasrc = ConfigInfo.ParkingAddress;//固定信息
+                OutModel.parkNo = ConfigInfo.YouCaiParkID;//固定信息
+                OutModel.mediaNo = CarCode;
+                OutModel.inputTime = InTime.ToString("yyyyMMddHHmmss");
+                OutModel.outputTime = OutTime.ToString("yyyyMMddHHmmss");
+                OutModel.parkCount = parkCount;
+                string jsonOut = JSONConvert.GetJson(OutModel);
+                byte[] sendbuffer = Operat.GetJsonDataFormat(jsonOut);
+                LogFile.WriteLogMessage("【优财】车辆出场发送数据：" + jsonOut);
                 //发送Socket数据
-                IsSucecss = SendServerMessage(sendbuffer, out resultReceive);
+                IsSendSuccess = SendServerMessage(sendbuffer, out resultReceive);
                 //此处需要截取返回结果，把\n去掉
                 if (resultReceive.Contains("\n"))
                 {
@@ -586,10 +586,10 @@ namespace Parking_UploadDataToYouCaiService
                 //返回结果后获取上传结果
                 if (resultReceive != null && resultReceive != "")
                 {
-                    string resultReceivce = Operat.Decrypt(resultReceive);
-                    LogFile.WriteLogMessage("【优财】车辆出场接收数据：" + resultReceivce + "Socket发送是否成功：" + IsSucecss);
+                    string resultJson = Operat.Decrypt(resultReceive);
+                    LogFile.WriteLogMessage("【优财】车辆出场接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
                     SendCarOutResult result = new SendCarOutResult();
-                    result = JSONConvert.JsonDeserialize<SendCarOutResult>(resultReceivce);
+                    result = JSONConvert.JsonDeserialize<SendCarOutResult>(resultJson);
                     if (result != null)
                     {
                         // isPaySuccess is true only for "00"; the method's return value is the
@@ -609,7 +609,7 @@ namespace Parking_UploadDataToYouCaiService
             {
                 LogFile.WriteLogMessage("上传车辆出场信息失败" + ex);
             }
-            return IsSucecss;
+            return IsSendSuccess;
         }
 
         public void test()
@@ -627,7 +627,7 @@ namespace Parking_UploadDataToYouCaiService
             //返回结果后获取上传结果
             if (resultReceive != null && resultReceive != "")
             {
-                string resultReceivce = Operat.Decrypt(resultReceive);
+                string resultJson = Operat.Decrypt(resultReceive);
             }
         }
 

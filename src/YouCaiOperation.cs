@@ -24,9 +24,9 @@ namespace Parking_UploadDataToYouCaiService
             byte[] _JsonDataFormat = null;
             try
             {
-                string _JsonDecrypt = "";
-                encrypt.Encrypt(Json, out _JsonDecrypt);
-                _JsonDataFormat = Encoding.UTF8.GetBytes(_JsonDecrypt);                
+                string _JsonEncrypt = "";
+                encrypt.Encrypt(Json, out _JsonEncrypt);
+                _JsonDataFormat = Encoding.UTF8.GetBytes(_JsonEncrypt);                
             }
             catch (FormatException exFormat)
             { LogFile.WriteLogMessage("解密优财数据失败！"+exFormat); }            

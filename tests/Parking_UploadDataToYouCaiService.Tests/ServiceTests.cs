@@ -103,8 +103,8 @@ namespace Parking_UploadDataToYouCaiService.Tests
             Assert.Equal("45分钟", process.Get_StopTime(inTime.AddMinutes(45), inTime));
             Assert.Equal("2小时5分钟", process.Get_StopTime(inTime.AddMinutes(125), inTime));
             Assert.Equal("1天3小时0分钟", process.Get_StopTime(inTime.AddHours(27), inTime));
-            Assert.Equal(new DateTime(2026, 12, 13, 14, 5, 6), process.GeTTimeByString("20261213140506"));
-            Assert.InRange(process.GeTTimeByString("2026-12-13 14:05"), DateTime.Now.AddMinutes(-1), DateTime.Now);
+            Assert.Equal(new DateTime(2026, 12, 13, 14, 5, 6), process.GetTimeByString("20261213140506"));
+            Assert.InRange(process.GetTimeByString("2026-12-13 14:05"), DateTime.Now.AddMinutes(-1), DateTime.Now);
         }
 
         private static void Clear(string carCode)
