@@ -96,7 +96,6 @@ namespace Parking_UploadDataToYouCaiService
                     string appendInfo = "";
                     DateTime exitTime = DateTime.Now;
                     List<DateTime> listOverTime = new List<DateTime>();
-                    decimal feeNonLocal = 0, feeSpecial = 0, feeCharge = 0;
                     fact = chargeClass.GetReceivableAmount(Sub_userCarIn, exitTime, ref payMoney, out discountTotal, out discountMoney, out discountConponMoney,
                         out stopTime, out appendInfo, out listOverTime, 0);
                     ReturnParkCharge.acountNo = DateTime.Now.ToString("yyyyMMddHHmmss");
@@ -106,7 +105,7 @@ namespace Parking_UploadDataToYouCaiService
                     ReturnParkCharge.timeCount = stopCarTimeCount.ToString();
                     ReturnParkCharge.amount = (fact * 100).ToString();
                     ReturnParkCharge.paidAmount = (fact * 100).ToString();
-                    ReturnParkCharge.discAmount = Convert.ToInt32(0).ToString();
+                    ReturnParkCharge.discAmount = "0";
                     ReturnParkCharge.result = "00";
                     if (Sub_userCarIn.ChargeRuleID > 1000)
                         ReturnParkCharge.settType = "01";
@@ -174,13 +173,13 @@ namespace Parking_UploadDataToYouCaiService
                         {
                             //更新收费信息
                             bResult = chargeClass.Save_BusinessByCarCode(0,
-                                    decimal.Parse(request.amount) / 100, new decimal(0), "",
+                                    decimal.Parse(request.amount) / 100, 0m, "",
                                     GetTimeByString(request.currentTime),
                                     request.mediaNo, 0, 101, _userCarIn.ChannelID, _userCarIn.ParkingLotID,
                                     _userCarIn.Crdtm,
                                     _userCarIn.ChargeRuleID,
                                     Get_StopTime(GetTimeByString(request.currentTime), _userCarIn.Crdtm),
-                                    request.acountNo, decimal.Parse(request.amount) / 100, new decimal(0), new decimal(0), modelEx, _userCarIn.Serial);
+                                    request.acountNo, decimal.Parse(request.amount) / 100, 0m, 0m, modelEx, _userCarIn.Serial);
                         }
                         else if (_userCarIn == null)
                         {
@@ -323,7 +322,5 @@ namespace Parking_UploadDataToYouCaiService
         ACS_Parking.BLL.tc_youcaichargeinfo bll_youcaicharge = new ACS_Parking.BLL.tc_youcaichargeinfo();
         ACS_Parking.BLL.tc_usercrdtm_in bll_usercrdtmin = new ACS_Parking.BLL.tc_usercrdtm_in();
         ParkingChargeClass chargeClass = new ParkingChargeClass();
-        IntPtr ptrIn;
-        IntPtr ptrOut;
     }
 }

@@ -94,7 +94,6 @@ namespace Parking_UploadDataToYouCaiService
                         IPEndPoint _IPHost = (IPEndPoint)_EndPoint;
                         //客户端IP
                         string _ClientIP = _IPHost.Address.ToString();
-                        string _CLientPort = _IPHost.Port.ToString();
                         string infor = string.Format("消息请求来自优财平台ip:{0}，内容:{1}", _ClientIP, newRecstr);
                         LogFile.WriteLogMessage(infor);
                         if (newRecstr.Contains("transCode"))

@@ -46,7 +46,6 @@ namespace Parking_UploadDataToYouCaiService
                     //客户端实现接收代码
                     byte[] rev_buffer = new byte[1024 * 64];//接收返回数据的字节数组
                     List<byte> listResult = new List<byte>();//用来数据返回结果集
-                    string strReceive = string.Empty;//接收返回的数据
                     int length;//实际接收到的有效字节数
                     // Reads until the reply decrypts, as it then is whole, or the server closes the connection.
                     while (true)
@@ -377,8 +376,7 @@ namespace Parking_UploadDataToYouCaiService
                 {
                     string resultJson = Operat.Decrypt(resultReceive);
                     LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
-                    PaymentInfoResult result = new PaymentInfoResult();
-                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
+                    PaymentInfoResult result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
                     if (result != null)
                     {
                         // "00" means the platform accepts the payment and the car may leave. Any
@@ -515,8 +513,7 @@ namespace Parking_UploadDataToYouCaiService
                 {
                     string resultJson = Operat.Decrypt(resultReceive);
                     LogFile.WriteLogMessage("【优财】非终端缴费信息接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
-                    PaymentInfoResult result = new PaymentInfoResult();
-                    result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
+                    PaymentInfoResult result = JSONConvert.JsonDeserialize<PaymentInfoResult>(resultJson);
                     if (result != null)
                     {
                         if (result.result == "00")
@@ -588,8 +585,7 @@ namespace Parking_UploadDataToYouCaiService
                 {
                     string resultJson = Operat.Decrypt(resultReceive);
                     LogFile.WriteLogMessage("【优财】车辆出场接收数据：" + resultJson + "Socket发送是否成功：" + IsSendSuccess);
-                    SendCarOutResult result = new SendCarOutResult();
-                    result = JSONConvert.JsonDeserialize<SendCarOutResult>(resultJson);
+                    SendCarOutResult result = JSONConvert.JsonDeserialize<SendCarOutResult>(resultJson);
                     if (result != null)
                     {
                         // isPaySuccess is true only for "00"; the method's return value is the
