@@ -157,7 +157,7 @@ namespace Parking_UploadDataToYouCaiService
                         model.DataSrc = request.datasrc;
                         model.PayType = request.payType;
                         model.ParkNo = request.parkNo;
-                        model.ParkCount = Int32.Parse(request.parkCount);//停车场泊位数
+                        model.ParkCount = Int32.Parse(request.parkCount);//停车时长
                         model.Amount = decimal.Parse(request.amount) / 100;//停车金额
                         model.InputTime = GetTimeByString(request.inputTime);//入库时间
                         model.CurrentTime = GetTimeByString(request.currentTime);//缴费时间

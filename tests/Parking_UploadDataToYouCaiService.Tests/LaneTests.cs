@@ -10,7 +10,7 @@ using Xunit;
 namespace Parking_UploadDataToYouCaiService.Tests
 {
     /// <summary>
-    /// The lane calls J5-J9, with the platform stand-in's server as their peer.
+    /// The lane calls, with the platform stand-in's server as their peer.
     /// </summary>
     public class LaneTests
     {

@@ -11,7 +11,7 @@ using YouCaiPlatform;
 namespace Parking_UploadDataToYouCaiService.Tests
 {
     /// <summary>
-    /// The platform's requests J1-J4, sent to the listening service.
+    /// The platform's requests, sent to the listening service.
     /// </summary>
     public class ServiceTests
     {
